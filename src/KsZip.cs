@@ -401,7 +401,7 @@ namespace Valrodex.Util {
             List<ZipEntryName> Entries = new List<ZipEntryName>();
 
             using (ZipFile Zp = new ZipFile(TargetFilePath, System.Text.Encoding.GetEncoding(MyZipEncoding))) {
-                ReadOnlyCollection<ZipEntry> SelectedEntries = Zp.SelectEntries(SubDirectoryName + "/*");
+                ICollection<ZipEntry> SelectedEntries = Zp.SelectEntries(SubDirectoryName + "/*");
                 foreach (ZipEntry SelectedEntry in SelectedEntries) {
                     //母艦になるfolderは無視
                     if (SelectedEntry.IsDirectory && (SelectedEntry.FileName == SubDirectoryName + "/")) {
