@@ -507,12 +507,12 @@ namespace Valrodex.Util {
             // The result depends on the process's current directory. With current directory
             // "C:\work", "a/b.txt" becomes "C:\work\a\b.txt", and stripping 8 characters leaves
             // "a\b.txt".
-            string SlashPath = path.Replace('/', '\\');
+            string SlashPath = path.Replace('/', Path.DirectorySeparatorChar);
             string CurrentPath = System.IO.Directory.GetCurrentDirectory();
             string AbsPath = System.IO.Path.GetFullPath(SlashPath);
 
             // A leading "..\" is rejected outright.
-            if (SlashPath.StartsWith("..\\")) {
+            if (SlashPath.StartsWith(".." + Path.DirectorySeparatorChar)) {
                 return "";
             }
 
@@ -621,7 +621,9 @@ namespace Valrodex.Util {
             }
 
             // The size reported is the total uncompressed size in KB.
-            this.CauseStarted(CalcFileSize(TargetFilePath));
+            if (!this.CauseStarted(CalcFileSize(TargetFilePath))) {
+                return ZipResult.Cancel;
+            }
 
             ZipResult zipResult = ZipResult.Complete;
 
