@@ -45,6 +45,7 @@ namespace Valrodex.Util
             try
             {
                 m_zip = new KsZip();
+                SetAllEvents();
             }
             catch (Exception E)
             {
