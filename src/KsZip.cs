@@ -570,8 +570,10 @@ namespace Valrodex.Util {
                     }
                     finally {
                         // Runs before either return, so the temporary folder is removed on both
-                        // success and failure.
-                        DeleteDirectory(WorkingDirectory);
+                        // success and failure; it exists only when something was written.
+                        if (Directory.Exists(WorkingDirectory)) {
+                            DeleteDirectory(WorkingDirectory);
+                        }
                     }
                     // Returns after the first matching entry; any further matches are not
                     // extracted.
@@ -599,7 +601,6 @@ namespace Valrodex.Util {
             catch (Ionic.Zip.BadPasswordException) {
                 isEqualPassword = false;
             }
-
             return isEqualPassword;
         }
 
@@ -639,7 +640,11 @@ namespace Valrodex.Util {
                 Zp.ExtractProgress += new EventHandler<ExtractProgressEventArgs>(Handler.ExtractProgressHandler);
 
                 foreach (ZipEntry Entry in Zp) {
-                    ExtractEntry(Entry, ExtractDirectory, Password);
+                    // An entry that is not extracted makes the whole call Failed; the rest are
+                    // still extracted.
+                    if (!ExtractEntry(Entry, ExtractDirectory, Password)) {
+                        zipResult = ZipResult.Failed;
+                    }
                     // Cancellation is checked after each entry; entries already extracted stay on
                     // disk.
                     if (Handler.Canceled) {
