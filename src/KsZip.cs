@@ -595,12 +595,18 @@ namespace Valrodex.Util {
 
             try {
                 // BadPasswordException counts as a wrong password; any other exception from the
-                // check propagates.
+                // check propagates, except those below.
                 isEqualPassword = ZipFile.CheckZipPassword(TargetFilePath, ExpectPassword);
             }
             catch (Ionic.Zip.BadPasswordException) {
                 isEqualPassword = false;
             }
+            // About one wrong password in 256 passes ZipCrypto's one-byte check; the data it
+            // decrypts then fails to inflate or fails its CRC, which is a wrong password too.
+            catch (Exception Ex) when (Ex is Ionic.Zip.BadCrcException || Ex is Ionic.Zlib.ZlibException) {
+                isEqualPassword = false;
+            }
+
             return isEqualPassword;
         }
 

@@ -158,7 +158,10 @@ namespace Valrodex.Util.Tests
             string target = Path.Combine(dir, "out");
             Directory.CreateDirectory(target);
 
-            Assert.Equal(ZipResult.BadPassword, new KsZip().UnzipWithPassword(locked, target, "wrong"));
+            // About one wrong password in 256 passes ZipCrypto's one-byte check, so many are tried.
+            var zip = new KsZip();
+            for (int i = 0; i < 3000; i++)
+                Assert.Equal(ZipResult.BadPassword, zip.UnzipWithPassword(locked, target, "wrong" + i));
             Assert.Empty(Directory.GetFileSystemEntries(target));
         }
 
