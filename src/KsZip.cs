@@ -602,8 +602,8 @@ namespace Valrodex.Util {
                 isEqualPassword = false;
             }
             // About one wrong password in 256 passes ZipCrypto's one-byte check; the data it
-            // decrypts then fails to inflate or fails its CRC, which is a wrong password too.
-            catch (Exception Ex) when (Ex is Ionic.Zip.BadCrcException || Ex is Ionic.Zlib.ZlibException) {
+            // decrypts then fails to inflate, to read or its CRC, which is a wrong password too.
+            catch (Exception Ex) when (Ex is Ionic.Zip.BadCrcException || Ex is Ionic.Zip.BadReadException || Ex is Ionic.Zlib.ZlibException) {
                 isEqualPassword = false;
             }
 
